@@ -65,7 +65,7 @@ namespace ASCOM.UniversalMeade
                 // requires.
                 if (pos < 0 || pos >= this.trackingRates.Length)
                 {
-                    throw new InvalidOperationException();
+                    throw new System.InvalidOperationException();
                 }
 
                 return this.trackingRates[pos];
