@@ -705,13 +705,12 @@ namespace ASCOM.UniversalMeade
         }
 
         /// <summary>
-        /// The arguments are passed straight to the RA/Dec slew, so Azimuth becomes the target
-        /// right ascension and Altitude the target declination. The call then waits one second
-        /// before polling Slewing every 100 ms.
+        /// Starts the slew through SlewToAltAzAsync, then waits one second before polling Slewing
+        /// every 100 ms.
         /// </summary>
         public void SlewToAltAz(double Azimuth, double Altitude)
         {
-            SlewToCoordinatesAsync(Azimuth, Altitude);
+            SlewToAltAzAsync(Azimuth, Altitude);
             SerialComm.tl.LogMessage("MeadeTelescope AltAzSlew", "synchronous slew started");
             try
             {

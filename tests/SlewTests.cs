@@ -45,6 +45,26 @@ namespace MeadeDriver.Tests
         }
 
         [Fact]
+        public void AltAzTargetsReachTheMountAndTheAltAzSlewIsNotImplemented()
+        {
+            using (var link = new MountLink())
+            {
+                var mount = new LX200GPS();
+                mount.Altitude = 30.5;
+                mount.Azimuth = 200.25;
+                Assert.Throws<MethodNotImplementedException>(() => mount.SlewToAltAz(180, 45));
+                Assert.Equal(180, mount.TargetAzimuth);
+                Assert.Equal(45, mount.TargetAltitude);
+                Assert.Contains(":Sa+30 30", link.Commands);
+                Assert.Contains(":Sz+200 15", link.Commands);
+                Assert.Contains(":Sz+180 00:00", link.Commands);
+                Assert.Contains(":Sa+45 00:00", link.Commands);
+                Assert.DoesNotContain(":Sr", link.Commands);
+                Assert.DoesNotContain(":MS", link.Commands);
+            }
+        }
+
+        [Fact]
         public void ParksAtTheSetPositionAndRefusesAbortAndUnpark()
         {
             using (new MountLink())
