@@ -191,8 +191,7 @@ namespace MeadeMount
         /// </summary>
         private double HourAngle(double ra)
         {
-            double ha = (SiderealTime() - ra + 36) % 24 - 12;
-            return ha;
+            return (SiderealTime() - ra + 36) % 24 - 12;
         }
 
         private double Altitude(double ra, double dec)
