@@ -174,8 +174,8 @@ namespace MeadeMount
             {
                 case 'n': mDec += degrees; break;
                 case 's': mDec -= degrees; break;
-                case 'e': mRA += degrees / 15; break;
-                case 'w': mRA -= degrees / 15; break;
+                case 'e': mRA = (mRA + degrees / 15) % 24; break;
+                case 'w': mRA = (mRA - degrees / 15 + 24) % 24; break;
             }
         }
 
