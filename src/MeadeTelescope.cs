@@ -168,9 +168,8 @@ namespace ASCOM.UniversalMeade
 		{
 		    return mUtilities.DMSToDegrees(val);
 		}
-		// When every read comes back empty, a fixed 13 degrees is returned and no exception is
-		// raised.
-		return (13);
+		// When every read comes back empty, there is no altitude to return.
+		throw new ASCOM.InvalidValueException("Altitude is not available");
 	    }
             set
 	    {
@@ -247,9 +246,9 @@ namespace ASCOM.UniversalMeade
 		    {
 		        return mUtilities.DMSToDegrees(val);
 		    }
-		    // When every read comes back empty, a fixed 12 degrees is returned. Any serial or
-		    // parse failure is rethrown as a plain Exception.
-		    return (12);
+		    // When every read comes back empty, there is no azimuth to return. That and any
+		    // serial or parse failure are rethrown as a plain Exception.
+		    throw new ASCOM.InvalidValueException("Azimuth is not available");
 		}
 		catch (Exception)
 		{
@@ -386,7 +385,7 @@ namespace ASCOM.UniversalMeade
         {
             get
             {
-                return true;
+                return false;
             }
         }
 
@@ -394,7 +393,7 @@ namespace ASCOM.UniversalMeade
         {
             get
             {
-                return true;
+                return false;
             }
         }
 
@@ -417,11 +416,10 @@ namespace ASCOM.UniversalMeade
 		{
 		    val = SerialComm.CommandString(":GD#");
 		}
-		// When all three reads come back empty, "11" is parsed, so the reported declination is 11
-		// degrees.
+		// When all three reads come back empty, there is no declination to return.
 		if(val.Length == 0)
 		{
-		    val = "11";
+		    throw new ASCOM.InvalidValueException("Declination is not available");
 		}
 		return mUtilities.DMSToDegrees(val);
             }
@@ -540,9 +538,8 @@ namespace ASCOM.UniversalMeade
 		}
 		if(val.Length == 0)
 		{
-		    // When all three reads come back empty, "10" is parsed, giving 10 hours before the
-		    // offset.
-		    val = "10";
+		    // When all three reads come back empty, there is no right ascension to return.
+		    throw new ASCOM.InvalidValueException("Right Ascension is not available");
 		}
                 SerialComm.tl.LogMessage("Read RA", val);
                 SerialComm.tl.LogMessage("adjust", this.mRAAdjust.ToString());
@@ -878,7 +875,7 @@ namespace ASCOM.UniversalMeade
 		{
 		    return mUtilities.DMSToDegrees(val);
 		}
-		return 0;
+		throw new ASCOM.InvalidValueException("Target Declination is not available");
             }
             set
             {
@@ -918,7 +915,7 @@ namespace ASCOM.UniversalMeade
 		{
 		    return mUtilities.HMSToHours(val);
 		}
-		return 0;
+		throw new ASCOM.InvalidValueException("Target Right Ascension is not available");
             }
 	    set
             {

@@ -5,6 +5,7 @@ namespace ASCOM.UniversalMeade
     using ASCOM.Utilities;
     using System;
     using System.IO.Ports;
+    using System.Threading;
     using System.Windows.Forms;
 
     /// <summary>
@@ -18,6 +19,8 @@ namespace ASCOM.UniversalMeade
         /// never leaves later commands waiting.
         /// </summary>
         public static bool mBusy;
+        private static int s_busyThread; // the thread that last set mBusy
+        private static readonly object s_busyLock = new object();
         public static string mPort;
         private static string mName;
         private static Serial m_SharedSerial;
@@ -407,9 +410,9 @@ namespace ASCOM.UniversalMeade
                 inString = "";
             }
 
-            // Cuts at the first '#', so "12:34:56#" becomes "12:34:56". Text with no '#' is
-            // returned whole.
-            if (inString.IndexOf('#') > 0)
+            // Drops a leading '#' and cuts at the next one, so "12:34:56#" and "#12:34:56#" become
+            // "12:34:56". Text with no '#' after its first character is returned whole.
+            if (inString.LastIndexOf('#') > 0)
             {
                 if (inString[0] == '#')
                 {
@@ -425,8 +428,9 @@ namespace ASCOM.UniversalMeade
         }
 
         /// <summary>
-        /// Polls every 100 ms for up to mWaitForNotBusyTimeSeconds (10 by default). Returns false
-        /// if mBusy is still set at the end.
+        /// Sets mBusy for the calling thread, polling every 100 ms for up to
+        /// mWaitForNotBusyTimeSeconds (10 by default). Returns false if another thread still holds
+        /// it at the end.
         /// </summary>
         private static bool waitForNotBusy()
         {
@@ -434,15 +438,32 @@ namespace ASCOM.UniversalMeade
             var startTime = DateTime.Now;
             var nowTime = DateTime.Now;
 
-            for (; mBusy && nowTime.Subtract(startTime).TotalSeconds < mWaitForNotBusyTimeSeconds; )
+            for (; !claimBusy() && nowTime.Subtract(startTime).TotalSeconds < mWaitForNotBusyTimeSeconds; )
             {
                 mUtil.WaitForMilliseconds(100);
                 nowTime = DateTime.Now;
             }
 
-            result = !mBusy;
+            result = mBusy && s_busyThread == Thread.CurrentThread.ManagedThreadId;
 
             return result;
+        }
+
+        /// <summary>
+        /// The thread that holds mBusy may claim it again, as CommandString does through readString.
+        /// </summary>
+        private static bool claimBusy()
+        {
+            lock (s_busyLock)
+            {
+                if (mBusy && s_busyThread != Thread.CurrentThread.ManagedThreadId)
+                {
+                    return false;
+                }
+                mBusy = true;
+                s_busyThread = Thread.CurrentThread.ManagedThreadId;
+                return true;
+            }
         }
     }
 }

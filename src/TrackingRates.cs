@@ -14,10 +14,10 @@ namespace ASCOM.UniversalMeade
     {
         private readonly ASCOM.DeviceInterface.DriveRates[] trackingRates;
         /// <summary>
-        /// Static, so the position is shared by all instances. Calling GetEnumerator anywhere
-        /// restarts every enumeration in progress.
+        /// Each instance is its own enumerator, so calling GetEnumerator restarts an enumeration of
+        /// the same instance in progress.
         /// </summary>
-        private static int pos = -1;
+        private int pos = -1;
 
         internal TrackingRates()
         {

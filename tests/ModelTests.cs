@@ -24,6 +24,15 @@ namespace MeadeDriver.Tests
         }
 
         [Fact]
+        public void SyncFlagsAgreeWithTheSyncMethods()
+        {
+            var mount = new MeadeTelescope();
+            Assert.False(mount.CanSync);
+            Assert.False(mount.CanSyncAltAz);
+            Assert.Throws<ASCOM.MethodNotImplementedException>(() => mount.SyncToCoordinates(1, 2));
+        }
+
+        [Fact]
         public void TrackingRatesHoldSiderealOnceWithAOneBasedIndexer()
         {
             ITrackingRates rates = new MeadeTelescope().TrackingRates;

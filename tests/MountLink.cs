@@ -17,18 +17,30 @@ namespace MeadeDriver.Tests
     /// </summary>
     internal sealed class MountLink : IDisposable
     {
-        private readonly TcpListener mListener;
         private readonly StringWriter mCommands = new StringWriter();
+        private TcpListener mListener;
 
         public MountLink(char alignment = 'P')
         {
+            Start(new Mount(alignment, TextWriter.Synchronized(mCommands)).Serve);
+        }
+
+        /// <summary>
+        /// Connects SerialComm to a device that the given method plays on the listener.
+        /// </summary>
+        public MountLink(Action<TcpListener> serve)
+        {
+            Start(serve);
+        }
+
+        private void Start(Action<TcpListener> serve)
+        {
             mListener = Listen();
-            var mount = new Mount(alignment, TextWriter.Synchronized(mCommands));
             new Thread(() =>
             {
                 try
                 {
-                    mount.Serve(mListener);
+                    serve(mListener);
                 }
                 catch (Exception)
                 {

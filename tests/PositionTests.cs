@@ -1,6 +1,7 @@
 namespace MeadeDriver.Tests
 {
     using System;
+    using System.Net.Sockets;
     using ASCOM;
     using ASCOM.DeviceInterface;
     using ASCOM.UniversalMeade;
@@ -25,6 +26,38 @@ namespace MeadeDriver.Tests
                 mount.raAdjust = 36;
                 Assert.Equal((siderealTime + 0.01) % 24, mount.RightAscension, 0.001);
                 Assert.InRange(mount.UTCDate, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+            }
+        }
+
+        [Fact]
+        public void EmptyPositionRepliesAreRefused()
+        {
+            using (new MountLink(AnswerEachCommandWithOnlyAHash))
+            {
+                var mount = new MeadeTelescope();
+                Assert.Throws<InvalidValueException>(() => mount.RightAscension);
+                Assert.Throws<InvalidValueException>(() => mount.Declination);
+                Assert.Throws<InvalidValueException>(() => mount.Altitude);
+                Assert.Equal("Azimuth Read failed", Assert.Throws<Exception>(() => mount.Azimuth).Message);
+            }
+        }
+
+        /// <summary>
+        /// A mount with nothing to report: the empty reply "#" to every command after the '#' that
+        /// the driver sends ahead of it.
+        /// </summary>
+        private static void AnswerEachCommandWithOnlyAHash(TcpListener listener)
+        {
+            using (TcpClient client = listener.AcceptTcpClient())
+            {
+                NetworkStream stream = client.GetStream();
+                for (int last = '#', b = stream.ReadByte(); b >= 0; last = b, b = stream.ReadByte())
+                {
+                    if (b == '#' && last != '#')
+                    {
+                        stream.WriteByte((byte)'#');
+                    }
+                }
             }
         }
 
