@@ -438,13 +438,11 @@ namespace ASCOM.UniversalMeade
             var startTime = DateTime.Now;
             var nowTime = DateTime.Now;
 
-            for (; !claimBusy() && nowTime.Subtract(startTime).TotalSeconds < mWaitForNotBusyTimeSeconds; )
+            for (result = claimBusy(); !result && nowTime.Subtract(startTime).TotalSeconds < mWaitForNotBusyTimeSeconds; result = claimBusy())
             {
                 mUtil.WaitForMilliseconds(100);
                 nowTime = DateTime.Now;
             }
-
-            result = mBusy && s_busyThread == Thread.CurrentThread.ManagedThreadId;
 
             return result;
         }
