@@ -926,11 +926,11 @@ namespace ASCOM.UniversalMeade
                     {
                         throw new ASCOM.InvalidValueException("Target Right Ascension out of range");
                     }
-		    // The flag is set before the command is sent, so a failure in the serial call still
-		    // leaves it set.
-		    mTargetRightAscensionNotSet = false;
+		    // The flag is set once the command is sent (its reply is not checked), so a failure in
+		    // the serial call leaves it unset.
                     string RADeg = mUtilities.HoursToHMS(value,":",":","",0);  // Convert to HH:MM:SS by SettargetRightAscension
                     SerialComm.CommandBool(":Sr" + RADeg + "#");
+		    mTargetRightAscensionNotSet = false;
 		}
 	        catch (Exception ex)
                 {
