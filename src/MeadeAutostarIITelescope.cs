@@ -148,9 +148,7 @@ namespace ASCOM.UniversalMeade
                 try
                 {
                     SerialComm.tl.LogMessage("Set Azimuth", "Azimuth");
-                    char c = Convert.ToChar(32); // This is the character of the space " " you need in your string
-                    String s = Convert.ToString(c);
-                    string azi = mUtilities.DegreesToDMS(value, s, ":", "", 0);
+                    string azi = mUtilities.DegreesToDMS(value, " ", ":", "", 0);
                     if (value >= 0) azi = "+" + azi;
                     SerialComm.CommandBool(":Sz" + azi + "#");   // ignore and hope for the best.
                     this.mTargetAzimuth = value;
@@ -181,9 +179,7 @@ namespace ASCOM.UniversalMeade
                     {
                         throw new ASCOM.InvalidValueException("Target Altitude out of range");
                     }
-                    char c = Convert.ToChar(32); // This is the character of the space " " you need in your string
-                    String s = Convert.ToString(c);
-                    string alt = mUtilities.DegreesToDMS(value, s, ":", "", 0);
+                    string alt = mUtilities.DegreesToDMS(value, " ", ":", "", 0);
                     if (value >= 0) alt = "+" + alt;
                     SerialComm.CommandBool(":Sa" + alt + "#"); 
                     // This line sends the ":Sa" command a second time in order to log its result.

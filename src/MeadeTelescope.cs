@@ -173,12 +173,10 @@ namespace ASCOM.UniversalMeade
 	    }
             set
 	    {
-                char c = Convert.ToChar(32); // This is the character of the space " " you need in your string
-                String s = Convert.ToString(c);
                 // The space is the degree separator and the result has no seconds. The sign comes
                 // only from DegreesToDM, so positive values get a '+' added: 30.5 becomes "+30 30"
                 // and the command is ":Sa+30 30#".
-                string alt = mUtilities.DegreesToDM(value, s, "", 0);
+                string alt = mUtilities.DegreesToDM(value, " ", "", 0);
 		if (value >= 0) alt = "+" + alt;
                 SerialComm.CommandBool(":Sa" + alt + "#"); 
 	    }
@@ -257,9 +255,7 @@ namespace ASCOM.UniversalMeade
             }
             set
 	    {
-                char c = Convert.ToChar(32); // This is the character of the space " " you need in your string
-                String s = Convert.ToString(c);
-                string azi = mUtilities.DegreesToDM(value, s, "", 0);
+                string azi = mUtilities.DegreesToDM(value, " ", "", 0);
 		if (value >= 0) azi = "+" + azi;
                 SerialComm.CommandBool(":Sz" + azi + "#"); 
 	    }
@@ -632,9 +628,7 @@ namespace ASCOM.UniversalMeade
                 {
                     throw new ASCOM.InvalidValueException("Site Latitude out of range");
                 }
-                char c = Convert.ToChar(32); // This is the character of the space " " you need in your string
-                String s = Convert.ToString(c);
-                string lat = mUtilities.DegreesToDM(value, s, "", 0);
+                string lat = mUtilities.DegreesToDM(value, " ", "", 0);
 		if (value >= 0) lat = "+" + lat;
                 SerialComm.CommandBool(":St" + lat + "#");
             }
@@ -678,12 +672,10 @@ namespace ASCOM.UniversalMeade
                 {
                     throw new ASCOM.InvalidValueException("Site Longitude out of range");
                 }
-                char c = Convert.ToChar(32); // This is the character of the space " " you need in your string
-                String s = Convert.ToString(c);
                 // The mount uses the opposite sign convention, so the value is negated before
                 // formatting. For example, -75 is sent as ":Sg+75 00#".
                 value = -value;  // Reverse the sign
-                string lon = mUtilities.DegreesToDM(value, s, "", 0);
+                string lon = mUtilities.DegreesToDM(value, " ", "", 0);
 		if (value >= 0) lon = "+" + lon;
                 SerialComm.CommandBool(":Sg" + lon + "#");
             }
@@ -885,11 +877,9 @@ namespace ASCOM.UniversalMeade
                     {
                         throw new ASCOM.InvalidValueException("Target Declination out of range");
                     }
-                    char c = Convert.ToChar(32); // This is the character of the space " " you need in your string
-                    String s = Convert.ToString(c);
                     // The declination is formatted with seconds, using space and ':' separators,
                     // for example "+45 30:00".
-                    string dec = mUtilities.DegreesToDMS(value, s, ":", "", 0);
+                    string dec = mUtilities.DegreesToDMS(value, " ", ":", "", 0);
 		    if (value >= 0) dec = "+" + dec;
 		    // The boolean reply is not checked, so the flag is set even if the mount rejected the
 		    // value.
