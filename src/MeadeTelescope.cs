@@ -108,7 +108,7 @@ namespace ASCOM.UniversalMeade
         {
             // An abort is refused while parked, so the stop command is never sent to a parked
             // mount.
-            if (this.mAtPark == true)
+            if (this.mAtPark)
             {
                 throw new Exception("Requested an abort slew when at Park");
             }
@@ -426,8 +426,7 @@ namespace ASCOM.UniversalMeade
             get
             {
                 // Not implemented because this is a Track Driver only.
-                double d = 0;
-		return d;
+                return 0;
             }
             set
             {
@@ -456,8 +455,7 @@ namespace ASCOM.UniversalMeade
         {
             get
             {
-                var esys = ASCOM.DeviceInterface.EquatorialCoordinateType.equLocalTopocentric;
-		return esys;
+                return ASCOM.DeviceInterface.EquatorialCoordinateType.equLocalTopocentric;
             }
         }
 
@@ -557,8 +555,7 @@ namespace ASCOM.UniversalMeade
             get
             {
                 // Not implemented because this is a Track Driver only.
-                double d = 0;
-                return d;
+                return 0;
             }
             set
             {
@@ -777,8 +774,7 @@ namespace ASCOM.UniversalMeade
         public virtual void SlewToTargetAsync()
         {
             // :MS# response is a char 
-	    byte b = SerialComm.CommandByte(":MS#");
-            char c = Convert.ToChar(b);
+            char c = Convert.ToChar(SerialComm.CommandByte(":MS#"));
             // A reply byte of '0' means the slew was accepted. Any other byte is followed by a
             // text reply, which is read and used as the exception message.
             if (c != '0')
@@ -950,8 +946,7 @@ namespace ASCOM.UniversalMeade
         {
             get
             {
-                Boolean track = true;
-                return track;
+                return true;
             }
             set
             {
@@ -991,8 +986,7 @@ namespace ASCOM.UniversalMeade
         {
             get
             {
-                DateTime utcDateTime = System.DateTime.UtcNow;
-                return utcDateTime;
+                return System.DateTime.UtcNow;
             }
             set
             {

@@ -416,7 +416,7 @@ namespace ASCOM.UniversalMeade
             {
                 if (inString[0] == '#')
                 {
-                    inString = (inString.Substring(1));
+                    inString = inString.Substring(1);
                 }
 
                 inString = inString.Substring(0, inString.IndexOf('#'));

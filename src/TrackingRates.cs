@@ -23,8 +23,7 @@ namespace ASCOM.UniversalMeade
         {
             // A new array holds the enum's default value, so the only rate offered is
             // driveSidereal.
-            ASCOM.DeviceInterface.DriveRates[] rates = new ASCOM.DeviceInterface.DriveRates[1];
-            this.trackingRates = rates;
+            this.trackingRates = new ASCOM.DeviceInterface.DriveRates[1];
         }
 
         public int Count
