@@ -914,8 +914,8 @@ namespace ASCOM.UniversalMeade
                     }
 		    // The flag is set once the command is sent (its reply is not checked), so a failure in
 		    // the serial call leaves it unset.
-                    string RADeg = mUtilities.HoursToHMS(value,":",":","",0);  // Convert to HH:MM:SS by SettargetRightAscension
-                    SerialComm.CommandBool(":Sr" + RADeg + "#");
+                    string ra = mUtilities.HoursToHMS(value,":",":","",0);  // HH:MM:SS
+                    SerialComm.CommandBool(":Sr" + ra + "#");
 		    mTargetRightAscensionNotSet = false;
 		}
 	        catch (Exception ex)
